@@ -40,7 +40,7 @@ public class PlayableManager : MonoBehaviour
 
     public void OnCollisionEnter2D(Collision2D collision)
     {
-        if (!playable && collision.gameObject.GetComponent<PlayableManager>().playable && collision.gameObject.name == gameObject.name && !collision.gameObject.GetComponent<PlayableManager>().collectedPieces.Contains(collectedPieces.FirstOrDefault()))
+        if (!playable && collision.gameObject.CompareTag("Mask") && collision.gameObject.GetComponent<PlayableManager>().playable && collision.gameObject.name == gameObject.name && !collision.gameObject.GetComponent<PlayableManager>().collectedPieces.Contains(collectedPieces.FirstOrDefault()))
         {
             toDestruct = System.DateTime.Now.AddMilliseconds(250);
         }

@@ -1,4 +1,3 @@
-// The start: does the Unity player's part, with the scene built in code.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +14,6 @@ public static class Program
             System.Threading.Thread.Sleep(20);
             deltaTime = (float)(DateTime.Now - start).TotalSeconds - seconds;
             Input.mouseButtons[0] = seconds > 2 && seconds < 4;
-            // The player pushes masks of its mask's kind toward it.
             GameObject[] masks = GameObject.FindGameObjectsWithTag("Mask");
             GameObject player = masks.FirstOrDefault(mask => mask.GetComponent<PlayableManager>().playable);
             foreach (GameObject mask in masks.Where(mask => mask.name == player?.name))

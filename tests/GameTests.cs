@@ -76,11 +76,14 @@ public class GameTests
     public void CollectAPieceButNotFromAnotherKindNorOneHeld()
     {
         GameObject player = Player;
+        player.transform.position.y = 5;
         string held = Shown(player)[0], missing = held == "1" ? "2" : "1";
-        GameObject[] others = { Carrier(false, missing, 12), Carrier(true, held, 12) };
+        GameObject[] others = { Carrier(false, missing, 5), Carrier(true, held, 5) };
         Engine.Frame(0.02f);
         Assert.Equal(new[] { held }, Shown(player));
-        GameObject carrier = Carrier(true, missing, 12);
+        GameObject carrier = Carrier(true, missing, 5);
+        Engine.Objects.Remove(player);
+        Engine.Objects.Add(player); // so it is told first
         Engine.Frame(0.02f);
         Assert.Contains(missing, Shown(player));
         Assert.Contains(carrier, Engine.Objects);

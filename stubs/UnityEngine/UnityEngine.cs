@@ -1,4 +1,4 @@
-// A plain stand-in for the Unity engine: what the scripts call, and Engine, the player's part.
+// A plain stand-in for the Unity engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -127,7 +127,7 @@ public class Camera : Component
 {
     public static Camera main => GameObject.FindGameObjectsWithTag("MainCamera")[0].GetComponent<Camera>();
 
-    public Vector3 ScreenToWorldPoint(Vector3 p) => new Vector3(transform.position.x + (p.x - 640) / 45, transform.position.y + (p.y - 360) / 45, p.z);
+    public Vector3 ScreenToWorldPoint(Vector3 p) => new Vector3(transform.position.x + (p.x - 640) / 45, transform.position.y + (p.y - 360) / 45);
 }
 
 public static class Input

@@ -51,6 +51,7 @@ public class PlayableManager : MonoBehaviour
             if (!collectedPieces.Contains(teamMateFirstPeace))
             {
                 collectedPieces.Add(teamMateFirstPeace);
+                collision.gameObject.GetComponent<PlayableManager>().toDestruct = System.DateTime.Now.AddMilliseconds(250);
                 gameObject.transform.Find(teamMateFirstPeace).gameObject.GetComponent<SpriteRenderer>().enabled = true;
 
                 if (collectedPieces.Count == gameObject.transform.childCount - 1)

@@ -47,12 +47,12 @@ public class PlayableManager : MonoBehaviour
 
         if (playable && collision.gameObject.CompareTag("Mask") && collision.gameObject.name == gameObject.name)
         {
-            string teamMateFirstPeace = collision.gameObject.GetComponent<PlayableManager>().collectedPieces.FirstOrDefault();
-            if (!collectedPieces.Contains(teamMateFirstPeace))
+            string teamMateFirstPiece = collision.gameObject.GetComponent<PlayableManager>().collectedPieces.FirstOrDefault();
+            if (!collectedPieces.Contains(teamMateFirstPiece))
             {
-                collectedPieces.Add(teamMateFirstPeace);
+                collectedPieces.Add(teamMateFirstPiece);
                 collision.gameObject.GetComponent<PlayableManager>().toDestruct = System.DateTime.Now.AddMilliseconds(250);
-                gameObject.transform.Find(teamMateFirstPeace).gameObject.GetComponent<SpriteRenderer>().enabled = true;
+                gameObject.transform.Find(teamMateFirstPiece).gameObject.GetComponent<SpriteRenderer>().enabled = true;
 
                 if (collectedPieces.Count == gameObject.transform.childCount - 1)
                 {
